@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using CALLANIX.Infrastructure.Helpers;
 using CALLANIX.Infrastructure.Web.SmartTable;
 using CALLANIX.Module.Catalog.Models;
 using CALLANIX.Module.Catalog.Services;
