@@ -3,7 +3,7 @@
 set -e
 cd "$(dirname "$0")"
 if ! pg_isready -q -h localhost 2>/dev/null; then
-    command -v pg_ctlcluster >/dev/null || { apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y postgresql; }
+    dpkg -s postgresql >/dev/null 2>&1 || { apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y postgresql; }
     service postgresql start
     until pg_isready -q -h localhost; do sleep 1; done
 fi
