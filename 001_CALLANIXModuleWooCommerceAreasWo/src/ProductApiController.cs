@@ -333,9 +333,10 @@ namespace CALLANIX.Module.WooCommerce.Areas.WooCommerce.Controllers
 
             using (var client = new WebClient())
             {
-                System.IO.Stream stream = client.OpenRead(fileUri);
-
-                await _mediaService.SaveMediaAsync(stream, fileName);
+                using (System.IO.Stream stream = client.OpenRead(fileUri))
+                {
+                    await _mediaService.SaveMediaAsync(stream, fileName);
+                }
             }
 
             return fileName;
