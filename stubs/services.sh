@@ -4,6 +4,7 @@ set -e
 cd "$(dirname "$0")"
 if ! pg_isready -q -h localhost 2>/dev/null; then
     dpkg -s postgresql >/dev/null 2>&1 || { apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y postgresql; }
+    rm -f /var/run/postgresql/.s.PGSQL.5432*
     service postgresql start
     until pg_isready -q -h localhost; do sleep 1; done
 fi
